@@ -204,9 +204,8 @@ public class GameController : MonoBehaviour {
 			int score = pointsPerStep * comboLength;
 			this.score += pointsPerStep*comboLength;
 
-			// Uses gameMode, not the latched activeGameMode, so a mode change mid-game changes
-			// which achievements are checked.
-			if (gameMode == GameController.MODE_CLASSIC) {
+			// Uses the latched activeGameMode, so a mode change mid-game only affects the next game.
+			if (activeGameMode == GameController.MODE_CLASSIC) {
 				unlockClassicAchievements ();
 			}
 

@@ -182,9 +182,6 @@ public class SlinkyController3 : MonoBehaviour {
 
             segments[hitSegmentIndex] = testSegment;
             testSegment.setIndex(hitSegmentIndex);
-            // Moves the segment back to layer 9 so later probes can find it again; if nothing is
-            // hit it stays on layer 0.
-            testSegment.go.layer = 9;
 
             Color totalColorDiff = endColor - startColor;
             // The gradient is spread over Length - 1 intervals, while drawSlinky2 and
@@ -196,6 +193,8 @@ public class SlinkyController3 : MonoBehaviour {
             testSegment.GetComponent<LineRenderer>().SetColors(newColor1, newColor2);
             hitSegment.lineRenderer.SetColors(newColor2, newColor2);
         }
+        // Moves the segment back to layer 9 so later probes can find it again.
+        testSegment.go.layer = 9;
     }
 
     void drawSlinky()
@@ -766,7 +765,11 @@ public class SlinkyController3 : MonoBehaviour {
     }
 }
 
-class Segment3
+/// <summary>
+/// One link of the spring, on the skin's prefab: the skin sets its colour ramp, line width (0 for
+/// the default) and impact effect.
+/// </summary>
+public class Segment : MonoBehaviour
 {
     public int index;
     public GameObject go;
@@ -774,4 +777,30 @@ class Segment3
     public SpringJoint2D sj;
     public SpringJoint2D sj2;
     public LineRenderer lineRenderer;
+    public Color startColor;
+    public Color endColor;
+    public bool updateColor;
+    public float defaultHeight;
+
+    public int getIndex()
+    {
+        return index;
+    }
+
+    public void setIndex(int index)
+    {
+        this.index = index;
+    }
+
+    /// <summary>
+    /// Plays the impact effect, for skins whose prefab carries a ParticleSystem.
+    /// </summary>
+    public void hitStep()
+    {
+        ParticleSystem impact = GetComponent<ParticleSystem>();
+        if (impact != null)
+        {
+            impact.Play();
+        }
+    }
 }

@@ -132,7 +132,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Fast_game_over_unlocks_its_achievement_with_a_pop_up_and_its_skin()
+    public void Fast_game_over_unlocks_its_achievement_a_pop_up_and_its_skin_with_its_impact_effect()
     {
         Do("click help", "land 6", "frames 362");
         Assert.True(scene.achievements.achievements["ACHIEVEMENT_DI_VERY_FAST"].unlocked);
@@ -150,6 +150,9 @@ public class JobTests : GameTest
 
         Restart();
         Assert.True(Tile(UnlockController.SKIN_BLOODYLARRY).unlocked);
+        Do("click skins", "tile SKIN_BLOODYLARRY", "click apply", "click skins", "land 6");
+        Assert.True(scene.Segments().Last().GetComponent<ParticleSystem>().isPlaying);
+        Assert.False(scene.Segments()[0].GetComponent<ParticleSystem>().isPlaying);
     }
 
     [Fact]

@@ -51,7 +51,7 @@ namespace UnityEngine
         public static void Load()
         {
             loaded = true;
-            foreach (MonoBehaviour b in scene.ToList().SelectMany(g => g.GetComponents<MonoBehaviour>()))
+            foreach (MonoBehaviour b in Running())
                 Call(b, "Awake");
         }
 

@@ -114,8 +114,7 @@ namespace UnityEngine
         /// <summary>The box under the ray's point: the ray looks along z onto the 2D world.</summary>
         public static RaycastHit2D GetRayIntersection(Ray ray, float distance)
         {
-            BoxCollider2D box = Boxes().FirstOrDefault(b => Enter(b, ray.origin, new Vector2(0, 0), 0, out _));
-            return new RaycastHit2D { collider = box, distance = box == null ? 0 : box.transform.position.z - ray.origin.z };
+            return new RaycastHit2D { collider = Boxes().FirstOrDefault(b => Enter(b, ray.origin, new Vector2(0, 0), 0, out _)) };
         }
 
         static IEnumerable<BoxCollider2D> Boxes() =>

@@ -94,7 +94,7 @@ public static class Program
         s.AppendLine("game over: " + (scene.gameOverPanel.activeSelf ? "shown, score " + scene.gameOverScore.text : "hidden"));
         s.AppendLine($"highscores: classic [{scene.classicScores.text.Trim().Replace("\n", ", ")}] survival [{scene.survivalScores.text.Trim().Replace("\n", ", ")}]");
         var unlocked = scene.achievements.achievements.Where(a => a.Value.unlocked).Select(a => a.Key).ToList();
-        Text[] popup = scene.achievementNotify.GetComponentsInChildren<Text>();
+        Text[] popup = scene.achievementNotify.GetComponentsInChildren<Text>(true);
         s.AppendLine($"achievements: {unlocked.Count}/{scene.achievements.achievements.Count} unlocked {string.Join(" ", unlocked)}; pop-up " +
             (scene.achievementNotify.activeSelf ? $"\"{popup[0].text}\" \"{popup[1].text}\" alpha {N(popup[0].color.a)}" : "hidden"));
         s.AppendLine("steps:");
@@ -112,8 +112,8 @@ public static class Program
             $"new {Ids(scene, Unlock.UNLOCK_SKIN_ID, Unlock.STATE_NEW)}; backgrounds: active {Ids(scene, Unlock.UNLOCK_BACKG_ID, Unlock.STATE_ACTIVE)}, " +
             $"selected {Ids(scene, Unlock.UNLOCK_BACKG_ID, Unlock.STATE_SELECTED)}; apply {(scene.unlocks.ButtonApplyChanges.interactable ? "clickable" : "not clickable")}");
         foreach (GameObject info in new[] { scene.skinInformation, scene.backgroundInformation })
-            s.AppendLine($"{info.name}: " + string.Join(" / ", info.GetComponentsInChildren<Text>().Select(t => t.text.Replace("\n", " "))) +
-                " / " + info.GetComponentInChildren<Image>().sprite?.name);
+            s.AppendLine($"{info.name}: " + string.Join(" / ", info.GetComponentsInChildren<Text>(true).Select(t => t.text.Replace("\n", " "))) +
+                " / " + info.GetComponentInChildren<Image>(true).sprite?.name);
         Transform bg = scene.background.transform;
         s.AppendLine($"background: material {scene.background.material?.name}, prefab {(bg.childCount > 0 ? bg.GetChild(0).name : "none")}");
         s.AppendLine($"sounds: step {scene.stepSound.clip?.name} {(scene.stepSound.isPlaying ? "playing" : "stopped")}, warning {(scene.warningSound.isPlaying ? "playing" : "stopped")}");

@@ -270,7 +270,7 @@ public class Scene
     }
 
     public IEnumerable<Unlock> Tiles() =>
-        unlocks.skinHolder.GetComponentsInChildren<Unlock>().Concat(unlocks.backgroundHolder.GetComponentsInChildren<Unlock>());
+        unlocks.skinHolder.GetComponentsInChildren<Unlock>(true).Concat(unlocks.backgroundHolder.GetComponentsInChildren<Unlock>(true));
 
     public string ClickTile(string id)
     {

@@ -43,6 +43,8 @@ public class GroundController : MonoBehaviour {
 	//array with all steps in it
 	private Step[] steps;
 	private int stepCounter;
+	//the wall left of the first step, kept outside steps
+	private GameObject wall;
 
 	//to draw the frames
 	private LineRenderer[] lineRenderers;
@@ -73,6 +75,7 @@ public class GroundController : MonoBehaviour {
 				Destroy (oldStep.gameObject);
 			}
 		}
+		Destroy (wall);
 		steps = new Step[stepNumber];
 		stepCounter = 0;
 	}
@@ -139,8 +142,9 @@ public class GroundController : MonoBehaviour {
 				wallstep.go = wallstep.gameObject;
 				wallstep.go.transform.localScale = new Vector3 (wallstep.width, wallstep.height, 1);
 
-				// The wall is not stored in steps, so reset does not destroy it.
+				// The wall is not stored in steps; reset destroys it through wall.
 				wallstep.go.name = WALLNAME;
+				wall = wallgo;
 			}
 
 			this.stepCounter++;

@@ -184,14 +184,13 @@ public class SlinkyController3 : MonoBehaviour {
             testSegment.setIndex(hitSegmentIndex);
 
             Color totalColorDiff = endColor - startColor;
-            // The gradient is spread over Length - 1 intervals, while drawSlinky2 and
-            // createSlinky2 use Length + 1, so after a swap these two colours do not match that
-            // ramp exactly.
-            Color newStep = totalColorDiff / (segments.Length - 1);
-            Color newColor1 = startColor;
-            Color newColor2 = newColor1 + newStep;
-            testSegment.GetComponent<LineRenderer>().SetColors(newColor1, newColor2);
-            hitSegment.lineRenderer.SetColors(newColor2, newColor2);
+            // Each line takes the colours of its new index on the ramp of drawSlinky2 and
+            // createSlinky2.
+            Color newStep = totalColorDiff / (segments.Length + 1);
+            Color newColor1 = startColor + (hitSegmentIndex * newStep);
+            Color newColor2 = startColor + (topTempIndex * newStep);
+            testSegment.GetComponent<LineRenderer>().SetColors(newColor1, newColor1 + newStep);
+            hitSegment.lineRenderer.SetColors(newColor2, newColor2 + newStep);
         }
         // Moves the segment back to layer 9 so later probes can find it again.
         testSegment.go.layer = 9;
@@ -591,10 +590,8 @@ public class SlinkyController3 : MonoBehaviour {
     void createSlinky2()
     {
 
-        // startX is built from the ground's y position, not its x, so the spawn column depends on
-        // ground height.
         float startY = ground.transform.position.y + (ground.transform.localScale.y / 2) + 2;
-        float startX = ground.transform.position.y + (ground.transform.localScale.x / 2) - 0.5f;
+        float startX = ground.transform.position.x + (ground.transform.localScale.x / 2) - 0.5f;
         segments = new Segment[segmentNumber];
 
         startColor = segmentPrefab.GetComponent<Segment>().startColor;
@@ -659,8 +656,7 @@ public class SlinkyController3 : MonoBehaviour {
             }
 
 
-            // For i = 0 this gives startColor - newStep, one step below the ramp start.
-            Color newColor1 = startColor + ((i - 1) * newStep);
+            Color newColor1 = startColor + (i * newStep);
             Color newColor2 = newColor1 + newStep;
             tempSegment.lineRenderer.SetColors(newColor1, newColor2);
             tempSegment.lineRenderer.enabled = true;

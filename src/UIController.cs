@@ -166,10 +166,12 @@ public class UIController : MonoBehaviour {
         if(fadingInScore) {
             scoreFadeTimer += Time.deltaTime;
 
-            // The last frame before the timer passes the fade time sets an alpha just under 1, and
-            // no frame sets it to exactly 1.
+            // Once the timer passes the fade time, the alpha is set to exactly 1.
             if(scoreFadeTimer > fadeInTime_score) {
                 fadingInScore = false;
+                Color c = scoreText.color;
+                c.a = 1.0f;
+                scoreText.color = c;
             } else {
                 Color c = scoreText.color;
                 float t = scoreFadeTimer/fadeInTime_score;
@@ -259,10 +261,10 @@ public class UIController : MonoBehaviour {
         // The order of the children matters: Image[1] is the icon slot, and Text[0] and Text[1]
         // are the name and description. This needs at least two Images and two Texts under
         // achievementNotify.
-        Image[] images = achievementNotify.transform.GetComponentsInChildren<Image>();
+        Image[] images = achievementNotify.transform.GetComponentsInChildren<Image>(true);
         images[1].sprite = image;
 
-        Text[] texts = achievementNotify.transform.GetComponentsInChildren<Text>();
+        Text[] texts = achievementNotify.transform.GetComponentsInChildren<Text>(true);
         texts[0].text = name;
         texts[1].text = description;
         // Resetting the timer restarts the full cycle, even if a pop-up is already showing.
@@ -399,6 +401,7 @@ public class UIController : MonoBehaviour {
 
             Color c = scoreText.color;
             c.a = 0.0f;
+            scoreText.color = c;
 
             scoreText.enabled = true;
             comboText.enabled = true;

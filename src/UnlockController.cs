@@ -418,17 +418,17 @@ public class UnlockController : MonoBehaviour {
         {
             // Relies on the info panel's first two Text children being title then description, and
             // on the first Image found being the preview.
-            Text[] texts = skinInformation.GetComponentsInChildren<Text>();
+            Text[] texts = skinInformation.GetComponentsInChildren<Text>(true);
             t = texts[0];
             d = texts[1];
-            i = skinInformation.GetComponentInChildren<Image>();
+            i = skinInformation.GetComponentInChildren<Image>(true);
         }
         else if(u.classID == 1)
         {
-            Text[] texts = backgroundInformation.GetComponentsInChildren<Text>();
+            Text[] texts = backgroundInformation.GetComponentsInChildren<Text>(true);
             t = texts[0];
             d = texts[1];
-            i = backgroundInformation.GetComponentInChildren<Image>();
+            i = backgroundInformation.GetComponentInChildren<Image>(true);
         }
         
         t.text = title;

@@ -181,7 +181,7 @@ public class RuleTests : GameTest
     public void Achievement_unlocks_once_and_the_last_of_the_others_unlocks_all()
     {
         AchievementController a = scene.achievements;
-        Text name = scene.achievementNotify.GetComponentsInChildren<Text>()[0];
+        Text name = scene.achievementNotify.GetComponentsInChildren<Text>(true)[0];
         a.unlockAchievement("ACHIEVEMENT_SURVIVE_1");
         Do("frames 90");
         a.unlockAchievement("ACHIEVEMENT_SURVIVE_1");

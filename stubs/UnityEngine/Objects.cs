@@ -97,22 +97,26 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
-        /// <summary>This object's components, then its active children's, depth-first.</summary>
-        public T[] GetComponentsInChildren<T>()
+        /// <summary>
+        /// This object's components, then its children's, depth-first; objects that are not active
+        /// in the hierarchy are left out unless includeInactive is set.
+        /// </summary>
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             List<T> found = new List<T>();
-            Collect(found);
+            if (includeInactive || activeInHierarchy)
+                Collect(found, includeInactive);
             return found.ToArray();
         }
 
-        void Collect<T>(List<T> found)
+        void Collect<T>(List<T> found, bool includeInactive)
         {
             found.AddRange(components.OfType<T>());
             foreach (Transform child in transform.children)
-                if (child.gameObject.active)
-                    child.gameObject.Collect(found);
+                if (includeInactive || child.gameObject.active)
+                    child.gameObject.Collect(found, includeInactive);
         }
 
         public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
@@ -194,8 +198,8 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-        public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
 
         internal virtual Component Clone() => (Component)MemberwiseClone();
     }

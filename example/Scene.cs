@@ -292,13 +292,16 @@ public class Scene
     public List<Segment> Segments() =>
         GameObject.FindGameObjectsWithTag("SlinkySegment").Select(g => g.GetComponent<Segment>()).OrderBy(s => s.getIndex()).ToList();
 
+    /// <summary>The step in the slot, not the wall; null if there is none.</summary>
+    public Step Slot(int slot) => Steps().FirstOrDefault(s => s.index == slot && s.name != GroundController.WALLNAME);
+
     /// <summary>
     /// Stands in for the fall: sets the spring upright on top of the step in the slot, its last
     /// segment one segment height above the step.
     /// </summary>
     public string Land(int slot)
     {
-        Step step = Steps().FirstOrDefault(s => s.index == slot && s.name != GroundController.WALLNAME);
+        Step step = Slot(slot);
         if (step == null)
             return "no step in slot " + slot;
         List<Segment> segments = Segments();

@@ -32,7 +32,7 @@ public abstract class GameTest : IDisposable
 
     protected void Restart() => scene = Scene.Load();
 
-    protected Step Slot(int slot) => scene.Steps().First(s => s.index == slot && s.name != GroundController.WALLNAME);
+    protected Step Slot(int slot) => scene.Slot(slot);
 
     /// <summary>Lands on the next step not landed yet, after the first step.</summary>
     protected void LandNext() =>

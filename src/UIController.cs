@@ -384,12 +384,12 @@ public class UIController : MonoBehaviour {
             mode_survival.GetComponentInChildren<Text>().color = Color.black;
 
 
-            gameController.setGameMode(0);
+            gameController.setGameMode(GameController.MODE_CLASSIC);
 
         } else if(mode_survival.isOn) {
             mode_classic.GetComponentInChildren<Text>().color = Color.black;
             mode_survival.GetComponentInChildren<Text>().color = Color.white;
-            gameController.setGameMode(1);
+            gameController.setGameMode(GameController.MODE_SURVIVAL);
         }
     }
 
@@ -431,8 +431,8 @@ public class UIController : MonoBehaviour {
     public void gameOver() {
         float score;
         int mode = gameController.getRunningGameMode();
-        // Mode 0 submits the score. Any other mode submits the elapsed time as its score.
-        if(mode == 0) {
+        // Classic submits the score. Any other mode submits the elapsed time as its score.
+        if(mode == GameController.MODE_CLASSIC) {
             score = gameController.getScore();
         } else {
             score = gameController.getTime();

@@ -131,11 +131,11 @@ public class UnlockController : MonoBehaviour {
         if(unlockSkins.ContainsKey(achievementID))
         {
             Unlock u = unlockSkins[achievementID];
-            // setOutline(2) is only applied when unlock() returns true, so the highlight marks a
+            // The new outline is only applied when unlock() returns true, so the highlight marks a
             // fresh unlock and isn't reapplied.
             if(u.unlock())
             {
-                u.setOutline(2);
+                u.setOutline(Unlock.STATE_NEW);
             }
         }
         if(unlockBgs.ContainsKey(achievementID))
@@ -143,7 +143,7 @@ public class UnlockController : MonoBehaviour {
             Unlock u = unlockBgs[achievementID];
             if(u.unlock())
             {
-                u.setOutline(2);
+                u.setOutline(Unlock.STATE_NEW);
             }
         }
     }
@@ -190,7 +190,7 @@ public class UnlockController : MonoBehaviour {
             Vector3 p = go.transform.localPosition;
             Image img = go.GetComponent<Image>();
 
-            if(u.classID == 0)
+            if(u.classID == Unlock.UNLOCK_SKIN_ID)
             {
                 // Grid cell x = column * size + padding * (column + 1). With size 100 and padding
                 // 15.5, column 0 is at 15.5, column 1 at 131, column 2 at 246.5, column 3 at 362.
@@ -209,7 +209,7 @@ public class UnlockController : MonoBehaviour {
                     row += 1;
                 }
 
-            }else if(u.classID == 1)
+            }else if(u.classID == Unlock.UNLOCK_BACKG_ID)
             {
                 p.x = (columnBG * thumbnailSize) + (padding * (columnBG + 1));
                 p.y = (-rowBG * thumbnailSize) - (padding * rowBG + 1f) + topSetOff;
@@ -339,57 +339,53 @@ public class UnlockController : MonoBehaviour {
         }
     }
 
-    /// <summary>
-    /// Outline codes used here: 1 marks the active item, 0 the selected one, 3 a plain one, and 2 a
-    /// new unlock.
-    /// </summary>
     private void setActive(Unlock u)
     {
-        if (u.classID == 0)
+        if (u.classID == Unlock.UNLOCK_SKIN_ID)
         {
             if (activeSkin != null)
             {
-                activeSkin.setOutline(3);
+                activeSkin.setOutline(Unlock.STATE_DEFAULT);
             }
             activeSkin = u;
-            activeSkin.setOutline(1);
+            activeSkin.setOutline(Unlock.STATE_ACTIVE);
         }
-        else if (u.classID == 1)
+        else if (u.classID == Unlock.UNLOCK_BACKG_ID)
         {
             if (activeBackground != null)
             {
-                activeBackground.setOutline(3);
+                activeBackground.setOutline(Unlock.STATE_DEFAULT);
             }
             activeBackground = u;
-            activeBackground.setOutline(1);
+            activeBackground.setOutline(Unlock.STATE_ACTIVE);
         }
     }
 
     private void setSelected(Unlock u)
     {
-        if (u.classID == 0)
+        if (u.classID == Unlock.UNLOCK_SKIN_ID)
         {
-            // An item whose currentState is 1 keeps its outline when selected or deselected, so
+            // The active item keeps its outline when selected or deselected, so
             // the active marker isn't overwritten.
-            if (selectedSkin != null && selectedSkin.currentState != 1)
+            if (selectedSkin != null && selectedSkin.currentState != Unlock.STATE_ACTIVE)
             {
-                selectedSkin.setOutline(3);
+                selectedSkin.setOutline(Unlock.STATE_DEFAULT);
             }
             selectedSkin = u;
-            if (selectedSkin.currentState != 1)
+            if (selectedSkin.currentState != Unlock.STATE_ACTIVE)
             {
-                selectedSkin.setOutline(0);
+                selectedSkin.setOutline(Unlock.STATE_SELECTED);
             }
         }
-        else if (u.classID == 1)
+        else if (u.classID == Unlock.UNLOCK_BACKG_ID)
         {
-            if (selectedBackground != null && selectedBackground.currentState != 1) {
-                selectedBackground.setOutline(3);
+            if (selectedBackground != null && selectedBackground.currentState != Unlock.STATE_ACTIVE) {
+                selectedBackground.setOutline(Unlock.STATE_DEFAULT);
             }
             selectedBackground = u;
-            if (selectedBackground.currentState != 1)
+            if (selectedBackground.currentState != Unlock.STATE_ACTIVE)
             {
-                selectedBackground.setOutline(0);
+                selectedBackground.setOutline(Unlock.STATE_SELECTED);
 
             }
         }
@@ -414,7 +410,7 @@ public class UnlockController : MonoBehaviour {
         Image i=null;
 
 
-        if(u.classID == 0)
+        if(u.classID == Unlock.UNLOCK_SKIN_ID)
         {
             // Relies on the info panel's first two Text children being title then description, and
             // on the first Image found being the preview.
@@ -423,7 +419,7 @@ public class UnlockController : MonoBehaviour {
             d = texts[1];
             i = skinInformation.GetComponentInChildren<Image>(true);
         }
-        else if(u.classID == 1)
+        else if(u.classID == Unlock.UNLOCK_BACKG_ID)
         {
             Text[] texts = backgroundInformation.GetComponentsInChildren<Text>(true);
             t = texts[0];

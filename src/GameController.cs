@@ -201,7 +201,6 @@ public class GameController : MonoBehaviour {
 				this.comboLength = 0;
 			} 
 			comboLength++;
-			int score = pointsPerStep * comboLength;
 			this.score += pointsPerStep*comboLength;
 
 			// Uses the latched activeGameMode, so a mode change mid-game only affects the next game.

@@ -100,7 +100,7 @@ public class GroundController : MonoBehaviour {
 	
 
 			//add gameobject at position
-			GameObject go = Instantiate (stairPrefab, new Vector3(posX,posY,0), Quaternion.Euler(new Vector3(0,0,0))) as GameObject;
+			GameObject go = Instantiate (stairPrefab, new Vector3(posX,posY,0), Quaternion.Euler(new Vector3(0,0,0)));
 
 			//initialize StairStep and set variables in the object
 			Step stairStep = go.GetComponent<Step> ();
@@ -127,7 +127,7 @@ public class GroundController : MonoBehaviour {
 				float wallX = stairStep.go.transform.position.x - (stairStep.go.transform.localScale.x/2);
 				float wallPosX = wallX - (wallWidth/2);
 				//// same position as the step + new height and width
-				GameObject wallgo = Instantiate (stairPrefab, new Vector3(wallPosX,stairStep.posY,0), Quaternion.Euler(new Vector3(0,0,0))) as GameObject;
+				GameObject wallgo = Instantiate (stairPrefab, new Vector3(wallPosX,stairStep.posY,0), Quaternion.Euler(new Vector3(0,0,0)));
 
 				//initialize StairStep and set variables in the object
 				Step wallstep = wallgo.GetComponent<Step> ();
@@ -174,8 +174,7 @@ public class GroundController : MonoBehaviour {
 			RaycastHit2D hit = Physics2D.GetRayIntersection(ray,Mathf.Infinity);
 			// The wall and the first step are named specially so they can never be dragged.
 			if (hit.collider != null && hit.transform.tag == "Step" && hit.transform.name != WALLNAME && hit.transform.name != FIRSTSTEPNAME) {
-				Step cs = hit.transform.gameObject.GetComponent<Step> ();
-				clickedStep = cs;
+				clickedStep = hit.transform.gameObject.GetComponent<Step> ();
 				lastPos = Camera.main.ScreenToWorldPoint (Input.mousePosition);
 			}
 		}
@@ -323,7 +322,7 @@ public class GroundController : MonoBehaviour {
 		float posX = cbeginX + (width / 2);
 		float posY = cheightPos - cheight;
 
-		GameObject go = Instantiate (stairPrefab, new Vector3(posX,posY,0), Quaternion.Euler(new Vector3(0,0,0))) as GameObject;
+		GameObject go = Instantiate (stairPrefab, new Vector3(posX,posY,0), Quaternion.Euler(new Vector3(0,0,0)));
 		Step stairStep = go.GetComponent<Step> ();
 		stairStep.go = go;
 		stairStep.go.transform.localScale = new Vector3 (width, height, 1);

@@ -472,7 +472,7 @@ public class SlinkyController3 : MonoBehaviour {
             Segment tempSegment = segments[i];
             averagePosition += tempSegment.go.transform.position;
         }
-        averagePosition /= (float)segments.Length;
+        averagePosition /= segments.Length;
 
         Vector3 newCamPosition = mainCamera.transform.position;
         newCamPosition.x = averagePosition.x + offsetX;
@@ -503,9 +503,9 @@ public class SlinkyController3 : MonoBehaviour {
             tempSegment.rb = newSegment.GetComponent<Rigidbody2D>();
             tempSegment.lineRenderer = newSegment.GetComponent<LineRenderer>();
 
-            SpringJoint2D[] button_sjs = newSegment.GetComponents<SpringJoint2D>();
+            SpringJoint2D[] springJoints = newSegment.GetComponents<SpringJoint2D>();
 
-            if (button_sjs.Length == 1)
+            if (springJoints.Length == 1)
             {
                 tempSegment.sj = newSegment.GetComponent<SpringJoint2D>();
 
@@ -521,10 +521,8 @@ public class SlinkyController3 : MonoBehaviour {
             }
             else
             {
-                SpringJoint2D sj1 = newSegment.GetComponents<SpringJoint2D>()[0];
-                SpringJoint2D sj2 = newSegment.GetComponents<SpringJoint2D>()[1];
-                tempSegment.sj = sj1;
-                tempSegment.sj2 = sj2;
+                tempSegment.sj = springJoints[0];
+                tempSegment.sj2 = springJoints[1];
 
                 if (i > 0)
                 {
@@ -612,13 +610,11 @@ public class SlinkyController3 : MonoBehaviour {
             tempSegment.rb = newSegment.GetComponent<Rigidbody2D>();
             tempSegment.lineRenderer = newSegment.GetComponent<LineRenderer>();
 
-            SpringJoint2D[] button_sjs = newSegment.GetComponents<SpringJoint2D>();
+            SpringJoint2D[] springJoints = newSegment.GetComponents<SpringJoint2D>();
             // The prefab must carry at least two SpringJoint2D components, or the [1] index
             // throws.
-            SpringJoint2D sj1 = newSegment.GetComponents<SpringJoint2D>()[0];
-            SpringJoint2D sj2 = newSegment.GetComponents<SpringJoint2D>()[1];
-            tempSegment.sj = sj1;
-            tempSegment.sj2 = sj2;
+            tempSegment.sj = springJoints[0];
+            tempSegment.sj2 = springJoints[1];
 
             // Each segment hangs from the one above it by two springs at its left and right ends;
             // segment 0 has none, so it moves freely under drag.

@@ -398,12 +398,7 @@ public class UnlockController : MonoBehaviour {
     private void displayInfo(Unlock u)
     {
 
-        string title = u.title;
         string description = u.description;
-        string an = u.achievementName;
-        bool s = u.unlocked ;
-        Sprite un = u.sprite_unlocked;
-        Sprite loc = u.sprite_locked;
 
         Text t=null;
         Text d=null;
@@ -427,22 +422,22 @@ public class UnlockController : MonoBehaviour {
             i = backgroundInformation.GetComponentInChildren<Image>(true);
         }
         
-        t.text = title;
+        t.text = u.title;
         // The achievement line is only added when a name exists; items without an achievement show
         // just the description.
-        if(an != string.Empty && an != null)
+        if(u.achievementName != string.Empty && u.achievementName != null)
         {
-            description = description + "\nAchievement: " + an;
+            description = description + "\nAchievement: " + u.achievementName;
         }      
         d.text = description;
         // Locked items show their locked sprite, so the preview matches the thumbnail state.
-        if (!s)
+        if (!u.unlocked)
         {
-            i.sprite = loc;
+            i.sprite = u.sprite_locked;
         }
         else
         {
-            i.sprite = un;
+            i.sprite = u.sprite_unlocked;
         }
         
     }

@@ -109,14 +109,14 @@ public class SlinkyController3 : MonoBehaviour {
         Segment bottomSegment = segments[segments.Length - 1];
 
         RaycastHit2D topHit = Physics2D.Raycast(topSegment.go.transform.position, Vector2.down, raycastLength, mask);
-        Step topStep = null;
-        Segment topTempSegment = null;
+        Step landedStep = null;
+        Segment landingSegment = null;
         if (topHit.collider != null)
         {
-            topStep = topHit.transform.gameObject.GetComponent<Step>();
-            if (topStep != null)
+            landedStep = topHit.transform.gameObject.GetComponent<Step>();
+            if (landedStep != null)
             {
-                topTempSegment = topSegment;
+                landingSegment = topSegment;
             }
         }
 
@@ -125,28 +125,28 @@ public class SlinkyController3 : MonoBehaviour {
         RaycastHit2D bottomHit = Physics2D.Raycast(bottomSegment.go.transform.position, Vector2.down, raycastLength, mask);
         if (bottomHit.collider != null)
         {
-            topStep = bottomHit.transform.gameObject.GetComponent<Step>();
-            if (topStep != null)
+            landedStep = bottomHit.transform.gameObject.GetComponent<Step>();
+            if (landedStep != null)
             {
-                topTempSegment = bottomSegment;
+                landingSegment = bottomSegment;
             }
         }
 
-        if (topStep != null)
+        if (landedStep != null)
         {
             // The starting step is excluded by name, and slinkyLanded keeps a step from scoring
             // twice.
-            if (topStep.go.name != "firststep" && !topStep.slinkyLanded)
+            if (landedStep.go.name != "firststep" && !landedStep.slinkyLanded)
             {
-                fixSlinky(topTempSegment);
-                topTempSegment.hitStep();
-                bool success = groundController.touchedStep(topStep.index);
+                fixSlinky(landingSegment);
+                landingSegment.hitStep();
+                bool comboBroken = groundController.touchedStep(landedStep.index);
                 if (!gameController.gameEnded)
                 {
                     // Control is taken away before scoring; setSlinkyControl(false) also starts
                     // the game if it is not running yet.
                     setSlinkyControl(false);
-                    gameController.scored(success);
+                    gameController.scored(comboBroken);
                 }
             }
         }
@@ -172,13 +172,13 @@ public class SlinkyController3 : MonoBehaviour {
 
             Debug.Log("registered entanglement");
             Segment hitSegment = entangleHit.transform.gameObject.GetComponent<Segment>();
-            int topTempIndex = testSegment.getIndex();
-            Debug.Log("index 1: " + topTempIndex);
+            int testSegmentIndex = testSegment.getIndex();
+            Debug.Log("index 1: " + testSegmentIndex);
             int hitSegmentIndex = hitSegment.getIndex();
             Debug.Log("index 2: " + hitSegmentIndex);
 
-            segments[topTempIndex] = hitSegment;
-            hitSegment.setIndex(topTempIndex);
+            segments[testSegmentIndex] = hitSegment;
+            hitSegment.setIndex(testSegmentIndex);
 
             segments[hitSegmentIndex] = testSegment;
             testSegment.setIndex(hitSegmentIndex);
@@ -188,7 +188,7 @@ public class SlinkyController3 : MonoBehaviour {
             // createSlinky2.
             Color newStep = totalColorDiff / (segments.Length + 1);
             Color newColor1 = startColor + (hitSegmentIndex * newStep);
-            Color newColor2 = startColor + (topTempIndex * newStep);
+            Color newColor2 = startColor + (testSegmentIndex * newStep);
             testSegment.GetComponent<LineRenderer>().SetColors(newColor1, newColor1 + newStep);
             hitSegment.lineRenderer.SetColors(newColor2, newColor2 + newStep);
         }
@@ -511,8 +511,8 @@ public class SlinkyController3 : MonoBehaviour {
 
                 if (i > 0)
                 {
-                    Segment prevSement = segments[i - 1];
-                    tempSegment.sj.connectedBody = prevSement.rb;
+                    Segment prevSegment = segments[i - 1];
+                    tempSegment.sj.connectedBody = prevSegment.rb;
                 }
                 else
                 {

@@ -57,7 +57,7 @@ public class UnlockController : MonoBehaviour {
     private float contentWidth = 480f;
     private float topSetOff = -70f;
 
-    private UnlockImages u;
+    private UnlockImages unlockImages;
     public Sprite sprite_locked;
     public Sprite sprite_unlocked;
 
@@ -114,7 +114,7 @@ public class UnlockController : MonoBehaviour {
         slinkyController = GetComponent<SlinkyController3>();
         gameController = GetComponent<GameController>();
         bgController = GetComponent<BackgroundController>();
-        u = GetComponent<UnlockImages>();
+        unlockImages = GetComponent<UnlockImages>();
         // Order matters: skins and backgrounds must be registered in names before createUI lays
         // them out and before the saved choice is looked up.
         createSkins();
@@ -238,23 +238,23 @@ public class UnlockController : MonoBehaviour {
 
     private void createSkins()
     {
-        createSkin("Blu","A plain blue spring. Everyone has this one.", string.Empty, SKIN_DEFAULT, u.s_blue_l, u.s_blue, skin_default);
-        createSkin("Red", "This one's red.", string.Empty, SKIN_RED, u.s_red_l, u.s_red, skin_red);
-        createSkin("Green", "A green spring.", string.Empty, SKIN_GREEN, u.s_green_l, u.s_green, skin_green);
-        createSkin("Cyan", "Cyan color.", "ACHIEVEMENT_POINTS_1", SKIN_CYAN, u.s_cyan_l, u.s_cyan, skin_cyan);
-        createSkin("Purple", "Purple color.", "ACHIEVEMENT_COMBO_2", SKIN_PURPLE, u.s_purple_l, u.s_purple, skin_purple);
-        createSkin("Yellow", "Yellow color", "ACHIEVEMENT_SURVIVE_1", SKIN_YELLOW, u.s_yellow_l, u.s_yellow, skin_yellow);
-        createSkin("Firy hot", "A spring in firy red colors.", "ACHIEVEMENT_POINTS_2", SKIN_FIRY, u.s_firy_l, u.s_firy, skin_firy);
-        createSkin("Icy Cold", "A spring in ice cold colors.", "ACHIEVEMENT_SURVIVE_3", SKIN_ICY, u.s_icy_l, u.s_icy, skin_icy);
-        createSkin("Dark light", "A spring in dark purple shades.", "ACHIEVEMENT_POINTS_3", SKIN_DISCO, u.s_disco_l, u.s_disco, skin_disco);
-        createSkin("Ying & Yang", "A spring representing light and shadow.", "ACHIEVEMENT_COMBO_4", SKIN_YINGYANG, u.s_yingyang_l, u.s_yingyang, skin_yingyang);
-        createSkin("Bones", "Very spooky", "ACHIEVEMENT_SURVIVE_4", SKIN_BONES, u.s_bones_l, u.s_bones, skin_bones);
-        createSkin("Bloody Larry", "This spring spreads \"tomato juice\" with every impact.", "ACHIEVEMENT_DI_VERY_FAST", SKIN_BLOODYLARRY, u.s_bloody_l, u.s_bloody, skin_bloodylarry);
-        createSkin("Ghostly Apparition", "Even spookier", "ACHIEVEMENT_SURVIVE_5", SKIN_GHOSTLY_APPARITION, u.s_ghostly_l, u.s_ghostly, skin_ghostly_apparition);
-        createSkin("Tripping rainbows", "Simulating the effect of certain mushrooms", "ACHIEVEMENT_POINTS_5", SKIN_TRIPPIN_RAINBOWS, u.s_rainbow_l, u.s_rainbow, skin_trippin_rainbows);
-        createSkin("Bling King", "A spring for showing off your wealth.", "ACHIEVEMENT_ADFREE_VERSION", SKIN_BLINGKING, u.s_blingking_l, u.s_blingking, skin_blingking);
-        createSkin("Ice Queen", "A spring spreading cold wherever it goes.", "ACHIEVEMENT_LEADERBOARD_WEEKLY", SKIN_ICEQUEEN, u.s_icequeen_l, u.s_icequeen, skin_icequeen);
-        createSkin("Zeus", "Blessed by the god of thunder, this spring controls lightning.", "ACHIEVEMENT_ALL_ACHIEVEMENTS", SKIN_ZEUS, u.s_zeus_l, u.s_zeus, skin_zeus);
+        createSkin("Blu","A plain blue spring. Everyone has this one.", string.Empty, SKIN_DEFAULT, unlockImages.s_blue_l, unlockImages.s_blue, skin_default);
+        createSkin("Red", "This one's red.", string.Empty, SKIN_RED, unlockImages.s_red_l, unlockImages.s_red, skin_red);
+        createSkin("Green", "A green spring.", string.Empty, SKIN_GREEN, unlockImages.s_green_l, unlockImages.s_green, skin_green);
+        createSkin("Cyan", "Cyan color.", "ACHIEVEMENT_POINTS_1", SKIN_CYAN, unlockImages.s_cyan_l, unlockImages.s_cyan, skin_cyan);
+        createSkin("Purple", "Purple color.", "ACHIEVEMENT_COMBO_2", SKIN_PURPLE, unlockImages.s_purple_l, unlockImages.s_purple, skin_purple);
+        createSkin("Yellow", "Yellow color", "ACHIEVEMENT_SURVIVE_1", SKIN_YELLOW, unlockImages.s_yellow_l, unlockImages.s_yellow, skin_yellow);
+        createSkin("Firy hot", "A spring in firy red colors.", "ACHIEVEMENT_POINTS_2", SKIN_FIRY, unlockImages.s_firy_l, unlockImages.s_firy, skin_firy);
+        createSkin("Icy Cold", "A spring in ice cold colors.", "ACHIEVEMENT_SURVIVE_3", SKIN_ICY, unlockImages.s_icy_l, unlockImages.s_icy, skin_icy);
+        createSkin("Dark light", "A spring in dark purple shades.", "ACHIEVEMENT_POINTS_3", SKIN_DISCO, unlockImages.s_disco_l, unlockImages.s_disco, skin_disco);
+        createSkin("Ying & Yang", "A spring representing light and shadow.", "ACHIEVEMENT_COMBO_4", SKIN_YINGYANG, unlockImages.s_yingyang_l, unlockImages.s_yingyang, skin_yingyang);
+        createSkin("Bones", "Very spooky", "ACHIEVEMENT_SURVIVE_4", SKIN_BONES, unlockImages.s_bones_l, unlockImages.s_bones, skin_bones);
+        createSkin("Bloody Larry", "This spring spreads \"tomato juice\" with every impact.", "ACHIEVEMENT_DI_VERY_FAST", SKIN_BLOODYLARRY, unlockImages.s_bloody_l, unlockImages.s_bloody, skin_bloodylarry);
+        createSkin("Ghostly Apparition", "Even spookier", "ACHIEVEMENT_SURVIVE_5", SKIN_GHOSTLY_APPARITION, unlockImages.s_ghostly_l, unlockImages.s_ghostly, skin_ghostly_apparition);
+        createSkin("Tripping rainbows", "Simulating the effect of certain mushrooms", "ACHIEVEMENT_POINTS_5", SKIN_TRIPPIN_RAINBOWS, unlockImages.s_rainbow_l, unlockImages.s_rainbow, skin_trippin_rainbows);
+        createSkin("Bling King", "A spring for showing off your wealth.", "ACHIEVEMENT_ADFREE_VERSION", SKIN_BLINGKING, unlockImages.s_blingking_l, unlockImages.s_blingking, skin_blingking);
+        createSkin("Ice Queen", "A spring spreading cold wherever it goes.", "ACHIEVEMENT_LEADERBOARD_WEEKLY", SKIN_ICEQUEEN, unlockImages.s_icequeen_l, unlockImages.s_icequeen, skin_icequeen);
+        createSkin("Zeus", "Blessed by the god of thunder, this spring controls lightning.", "ACHIEVEMENT_ALL_ACHIEVEMENTS", SKIN_ZEUS, unlockImages.s_zeus_l, unlockImages.s_zeus, skin_zeus);
    }
 
     private void createSkin(string name, string description, string achievementId, string unlockID, Sprite locked, Sprite unlocked, GameObject prefab)
@@ -278,16 +278,16 @@ public class UnlockController : MonoBehaviour {
 
     private void createBackgrounds()
     {
-        createBackground("Landscape", "Hills and clouds.", string.Empty, BG_LANDSCAPE, u.b_landscape_l, u.b_landscape, bg_landscape, bg_blue_mat);
-        createBackground("White", "The default background.", string.Empty, BG_WHITE, u.b_white_l, u.b_white, null, bg_white_mat);
-        createBackground("Blue", "Dark and sinister blue.", string.Empty, BG_BLUE, u.b_blue_l, u.b_blue, null, bg_blue_mat);
-        createBackground("Red", "Red and threatening.", string.Empty, BG_RED, u.b_red_l, u.b_red, null, bg_red_mat);
-        createBackground("Green", "Green and peaceful.", string.Empty, BG_GREEN, u.b_green_l, u.b_green, null, bg_green_mat);
-        createBackground("Purple", "Purple and mysterious.", string.Empty, BG_PURPLE, u.b_purple_l, u.b_purple, null, bg_purple_mat);
-        createBackground("Yellow", "Yellow and energetic.", string.Empty, BG_YELLOW, u.b_yellow_l, u.b_yellow, null, bg_yellow_mat);
-        createBackground("Firy", "Firy like a sunset.", string.Empty, BG_FIRE_GRADIENT, u.b_firy_l, u.b_firy, null, bg_fire_gradient);
-        createBackground("Icy", "Cold blue.", string.Empty, BG_ICE_GRADIENT, u.b_icy_l, u.b_icy, null, bg_ice_gradient);
-        createBackground("Oddly Familiar", "An image from a passed, but not forgotten time.", string.Empty, BG_SUPERMARIO, u.b_mario_l, u.b_mario, bg_supermario, bg_blue_mat);
+        createBackground("Landscape", "Hills and clouds.", string.Empty, BG_LANDSCAPE, unlockImages.b_landscape_l, unlockImages.b_landscape, bg_landscape, bg_blue_mat);
+        createBackground("White", "The default background.", string.Empty, BG_WHITE, unlockImages.b_white_l, unlockImages.b_white, null, bg_white_mat);
+        createBackground("Blue", "Dark and sinister blue.", string.Empty, BG_BLUE, unlockImages.b_blue_l, unlockImages.b_blue, null, bg_blue_mat);
+        createBackground("Red", "Red and threatening.", string.Empty, BG_RED, unlockImages.b_red_l, unlockImages.b_red, null, bg_red_mat);
+        createBackground("Green", "Green and peaceful.", string.Empty, BG_GREEN, unlockImages.b_green_l, unlockImages.b_green, null, bg_green_mat);
+        createBackground("Purple", "Purple and mysterious.", string.Empty, BG_PURPLE, unlockImages.b_purple_l, unlockImages.b_purple, null, bg_purple_mat);
+        createBackground("Yellow", "Yellow and energetic.", string.Empty, BG_YELLOW, unlockImages.b_yellow_l, unlockImages.b_yellow, null, bg_yellow_mat);
+        createBackground("Firy", "Firy like a sunset.", string.Empty, BG_FIRE_GRADIENT, unlockImages.b_firy_l, unlockImages.b_firy, null, bg_fire_gradient);
+        createBackground("Icy", "Cold blue.", string.Empty, BG_ICE_GRADIENT, unlockImages.b_icy_l, unlockImages.b_icy, null, bg_ice_gradient);
+        createBackground("Oddly Familiar", "An image from a passed, but not forgotten time.", string.Empty, BG_SUPERMARIO, unlockImages.b_mario_l, unlockImages.b_mario, bg_supermario, bg_blue_mat);
     }
 
     private void createBackground(string name, string description, string achievementId, string unlockID, Sprite locked, Sprite unlocked, GameObject prefab, Material material)
@@ -400,9 +400,9 @@ public class UnlockController : MonoBehaviour {
 
         string description = u.description;
 
-        Text t=null;
-        Text d=null;
-        Image i=null;
+        Text titleText=null;
+        Text descriptionText=null;
+        Image previewImage=null;
 
 
         if(u.classID == Unlock.UNLOCK_SKIN_ID)
@@ -410,34 +410,34 @@ public class UnlockController : MonoBehaviour {
             // Relies on the info panel's first two Text children being title then description, and
             // on the first Image found being the preview.
             Text[] texts = skinInformation.GetComponentsInChildren<Text>(true);
-            t = texts[0];
-            d = texts[1];
-            i = skinInformation.GetComponentInChildren<Image>(true);
+            titleText = texts[0];
+            descriptionText = texts[1];
+            previewImage = skinInformation.GetComponentInChildren<Image>(true);
         }
         else if(u.classID == Unlock.UNLOCK_BACKG_ID)
         {
             Text[] texts = backgroundInformation.GetComponentsInChildren<Text>(true);
-            t = texts[0];
-            d = texts[1];
-            i = backgroundInformation.GetComponentInChildren<Image>(true);
+            titleText = texts[0];
+            descriptionText = texts[1];
+            previewImage = backgroundInformation.GetComponentInChildren<Image>(true);
         }
         
-        t.text = u.title;
+        titleText.text = u.title;
         // The achievement line is only added when a name exists; items without an achievement show
         // just the description.
         if(u.achievementName != string.Empty && u.achievementName != null)
         {
             description = description + "\nAchievement: " + u.achievementName;
         }      
-        d.text = description;
+        descriptionText.text = description;
         // Locked items show their locked sprite, so the preview matches the thumbnail state.
         if (!u.unlocked)
         {
-            i.sprite = u.sprite_locked;
+            previewImage.sprite = u.sprite_locked;
         }
         else
         {
-            i.sprite = u.sprite_unlocked;
+            previewImage.sprite = u.sprite_unlocked;
         }
         
     }

@@ -100,7 +100,7 @@ public class GroundController : MonoBehaviour {
 	
 
 			//add gameobject at position
-			GameObject go = Instantiate (stairPrefab, new Vector3(posX,posY,0), Quaternion.Euler(new Vector3(0,0,0)));
+			GameObject go = Instantiate (stairPrefab, new Vector3(posX,posY,0), Quaternion.identity);
 
 			//initialize StairStep and set variables in the object
 			Step stairStep = go.GetComponent<Step> ();
@@ -127,7 +127,7 @@ public class GroundController : MonoBehaviour {
 				float wallX = stairStep.go.transform.position.x - (stairStep.go.transform.localScale.x/2);
 				float wallPosX = wallX - (wallWidth/2);
 				//// same position as the step + new height and width
-				GameObject wallgo = Instantiate (stairPrefab, new Vector3(wallPosX,stairStep.posY,0), Quaternion.Euler(new Vector3(0,0,0)));
+				GameObject wallgo = Instantiate (stairPrefab, new Vector3(wallPosX,stairStep.posY,0), Quaternion.identity);
 
 				//initialize StairStep and set variables in the object
 				Step wallstep = wallgo.GetComponent<Step> ();
@@ -322,7 +322,7 @@ public class GroundController : MonoBehaviour {
 		float posX = cbeginX + (width / 2);
 		float posY = cheightPos - cheight;
 
-		GameObject go = Instantiate (stairPrefab, new Vector3(posX,posY,0), Quaternion.Euler(new Vector3(0,0,0)));
+		GameObject go = Instantiate (stairPrefab, new Vector3(posX,posY,0), Quaternion.identity);
 		Step stairStep = go.GetComponent<Step> ();
 		stairStep.go = go;
 		stairStep.go.transform.localScale = new Vector3 (width, height, 1);
